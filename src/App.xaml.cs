@@ -86,7 +86,7 @@ namespace EltaRo
         {
             try
             {
-                RegResult reg = ProductInfo.Load(Settings.Default.Licence);
+                RegResult reg = ProductInfo.Load(EltaRo.Properties.Settings.Default.Licence);
                 LicenceEntity lic = new LicenceEntity();
                 if (lic.Load(reg)) return lic;
             }

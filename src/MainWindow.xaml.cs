@@ -402,9 +402,9 @@ namespace EltaRo {
             // licence without encryption.
             var fileName = Path.GetFileNameWithoutExtension(file) + ((ext.ToLower() == ".enc" || App.Licence.IsEncrypted) ? ".enc" : ".wav");
 
-            if (!FileExists(fileName)) {
+            var destPath = $"{App.DataPath}{activeGroup.Name}/{fileName}";
+            if (!FileExists(destPath)) {
                 Directory.CreateDirectory(App.DataPath + activeGroup.Name);
-                var destPath = $"{App.DataPath}{activeGroup.Name}/{fileName}";
 
                 var duration = WaveFile.CopyWaveFile(Path.GetFullPath(file), destPath);
                 // A zero duration means the copy failed, and the file is then not added to the
@@ -606,9 +606,9 @@ namespace EltaRo {
                 if (item != groupItem && item.Name == groupItem.Name)
                     return false;
             }
-            // Rejects a name already used by another group, and a name that is empty or only
-            // spaces.
-            return groupItem.Name?.Trim() != "";
+            // Rejects a name already used by another group, and a name that is missing, empty or
+            // only spaces.
+            return !string.IsNullOrWhiteSpace(groupItem.Name);
         }
 
         #endregion
@@ -1290,7 +1290,7 @@ namespace EltaRo {
                 if (item != playList && item.Name == playList.Name)
                     return false;
             }
-            return playList.Name?.Trim() != "";
+            return !string.IsNullOrWhiteSpace(playList.Name);
         }
 
         #endregion
@@ -1411,7 +1411,7 @@ namespace EltaRo {
             return false;
         }
         private void ConvertClick(object s, RoutedEventArgs ev) {
-            if (!App.Licence.IsValid) {
+            if (!App.Licence.IsValid || App.Licence.IsExpired) {
                 App.ShowLicenceExpired();
                 return;
             }
@@ -1812,14 +1812,13 @@ namespace EltaRo {
                 // max.txt holds the last available date as yyyyMMdd. Each month from now up to
                 // that date is downloaded as yyMM.txt.
                 var lastMonth = DateTime.ParseExact(Encoding.ASCII.GetString(API.FileSystem.DownloadData(App.PANJANGAM_PATH + "max.txt")), "yyyyMMdd", CultureInfo.InvariantCulture);
-                var currentMonth = DateTime.Now;
+                var currentMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day);
                 Directory.CreateDirectory(App.PanjagamPath);
                 while (currentMonth <= lastMonth) {
                     var name = currentMonth.ToString("yyMM") + ".txt";
                     App.Log(App.Loading.Status = $"Downloading: {currentMonth:MMMM yyyy}");
                     API.FileSystem.DownloadFile(App.PANJANGAM_PATH + name, App.PanjagamPath + name);
-                    // Stepping keeps today's day of the month. On the 15th, a limit on the 1st of
-                    // a later month stops one month short of it.
+                    // Stepping from the 1st of each month reaches max.txt's month whatever its day.
                     currentMonth = currentMonth.AddMonths(1);
                 }
             }, null);
