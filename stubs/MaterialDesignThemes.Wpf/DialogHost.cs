@@ -26,7 +26,7 @@ namespace MaterialDesignThemes.Wpf
         public DialogClosingEventArgs(DialogSession session, object parameter) { Session = session; Parameter = parameter; }
         public DialogSession Session { get; }
         public object Parameter { get; }
-        public bool IsCancelled { get; private set; }
+        internal bool IsCancelled { get; private set; }
         /// <summary>Keeps the dialog open with its content.</summary>
         public void Cancel() => IsCancelled = true;
     }
