@@ -661,6 +661,8 @@ namespace EltaRo {
                 if (isValid(groupItem)) {
                     var newPath = App.DataPath + groupItem.Name;
                     if (!oldPath.Equals(newPath)) {
+                        // A previewed file stays open until the device is closed.
+                        closeDevice();
                         Directory.Move(oldPath, newPath);
                         foreach (FileItem file in groupItem.Files) {
                             //Getting last index of / and creating file name
@@ -674,7 +676,7 @@ namespace EltaRo {
                                 // Schedules refer to groups by name, so every playlist has to
                                 // follow the rename.
                                 schedule.UpdateGroup(oldName, groupItem.Name);
-                                if (activeSchedule != null && schedule.Name == activeSchedule.Name) {
+                                if (schedule == activeSchedule) {
                                     // setActiveSchedule skips the equality check, so the open
                                     // sequence is rebuilt with the new name.
                                     setActiveSchedule(schedule);
@@ -716,6 +718,8 @@ namespace EltaRo {
                 int index = GroupItem.Groups.IndexOf(groupItem);
                 App.Log("Delete Group: " + groupItem.Name);
                 GroupItem.Groups.Remove(groupItem);
+                // A previewed file stays open until the device is closed.
+                closeDevice();
                 if (Directory.Exists(App.DataPath + groupItem.Name)) //file may not created
                     Directory.Delete(App.DataPath + groupItem.Name, true);
                 if (GroupItem.Groups.Count == 0) { //no need to change next
@@ -1045,10 +1049,10 @@ namespace EltaRo {
         #region DRAG_N_DROP_CODE
 
         private void GroupText_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
-            var textBlock = sender as TextBlock;
-            var group = this.activeGroup = textBlock?.DataContext as GroupItem;
+            var element = sender as FrameworkElement;
+            var group = this.activeGroup = element?.DataContext as GroupItem;
             if (group != null)
-                DragDrop.DoDragDrop(textBlock, group, DragDropEffects.Copy);
+                DragDrop.DoDragDrop(element, group, DragDropEffects.Copy);
         }
 
         private void GroupButton_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {

@@ -57,9 +57,9 @@ namespace EltaRo.Dialogs
                 {
                     if (loading == null)
                         loading = new LoadingDialog();
-                    // Only the first concurrent job opens the overlay; later jobs just raise the
-                    // count.
-                    if (loading.jobs == 0)
+                    // Only a job that finds no overlay open opens one; later jobs just raise the
+                    // count, and the running timer closes the overlay once the count is 0.
+                    if (loading.jobs == 0 && (session == null || session.IsEnded))
                     {
                         DialogOpenedEventHandler dialogOpen = delegate (object sndr, MaterialDesignThemes.Wpf.DialogOpenedEventArgs eventArgs)
                         {
@@ -70,8 +70,16 @@ namespace EltaRo.Dialogs
                     }
                     loading.jobs++;
                 });
-                // Runs off the UI thread, so doWork must marshal any UI access itself.
-                doWork();
+                // Runs off the UI thread, so doWork must marshal any UI access itself. A job that
+                // throws is logged, and the overlay still closes.
+                try
+                {
+                    doWork();
+                }
+                catch (Exception ex)
+                {
+                    App.Log(ex);
+                }
                 App.Current.Dispatcher.Invoke(() =>
                 {
                     afterDone?.Invoke();

@@ -32,7 +32,7 @@ namespace CyriVex.Security
             get { return _isvalid; }
             set {
                 SetProperty(ref _isvalid, value);
-                CanRegister = !value;
+                CanRegister = !value || IsExpired;
             }
         } 
 
@@ -189,6 +189,7 @@ namespace CyriVex.Security
         {
             if (productInfo.IsValid)
             {
+                MachineCode = reg.mcode;
                 ProductCode = reg.pcode;
                 Email = reg.email;
                 BusinessName = reg.name;
