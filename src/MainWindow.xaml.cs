@@ -654,8 +654,11 @@ namespace EltaRo {
             DialogHost.Show(new EditGroup() { DataContext = groupItem },
             (object sndr, DialogClosingEventArgs eventArgs) => {
 
-                if (!Equals(eventArgs.Parameter, true))
+                // A cancel puts the old name back, as the folder, files and schedules keep it.
+                if (!Equals(eventArgs.Parameter, true)) {
+                    groupItem.Name = oldName;
                     return;
+                }
 
 
                 if (isValid(groupItem)) {
@@ -1090,7 +1093,6 @@ namespace EltaRo {
             Sequence?.Remove(grp);
             activeSchedule.RemoveGroup(grp.Name);
             if (Sequence?.Count == 0) {
-                Files?.Clear();
                 updatePlaylist();
                 return;
             }
@@ -1417,6 +1419,10 @@ namespace EltaRo {
         private void ConvertClick(object s, RoutedEventArgs ev) {
             if (!App.Licence.IsValid || App.Licence.IsExpired) {
                 App.ShowLicenceExpired();
+                return;
+            }
+            if (activePlaylist == null) {
+                MessageBoxEx.Show("Select playlist before converting!", null);
                 return;
             }
             if (checkGroupConflicit()) {

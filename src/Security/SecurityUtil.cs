@@ -38,7 +38,7 @@ namespace EltaRo.Security
 
             return new GZipStream(
                 new CryptoStream(
-                        System.IO.File.OpenWrite(path),
+                        System.IO.File.Create(path),
                         getAlgorithm().CreateEncryptor(),
                         CryptoStreamMode.Write),
                     CompressionMode.Compress);

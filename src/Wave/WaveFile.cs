@@ -196,7 +196,10 @@ namespace EltaRo.Wave
             }
             catch (Exception ex) 
             {
+                // Logged here and thrown on, so the caller stops instead of copying a missing or
+                // cut output.
                 App.Log(ex);
+                throw;
             }
         }
     }
