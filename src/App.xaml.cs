@@ -22,10 +22,10 @@ namespace EltaRo
         public static string APP_WEB_PATH { get; } = "https://vendor.example/product/happy-bells-church-bell/";
         public static string GDRIVE_PATH { get; } = "https://vendor.example/downloads/audios/";
         public static string PANJANGAM_PATH { get; } = "https://vendor.example/d/downloads/audios/panjangam-index/";
-        public static string FilesFromats { get; } = "*.mp3; *.m4a; *.mp4; *.wav; *.wma; *.aac; *.enc";
+        public static string FileFormats { get; } = "*.mp3; *.m4a; *.mp4; *.wav; *.wma; *.aac; *.enc";
         public static string RootPath { get; } = "./";
         public static string DataPath { get; } = RootPath + "Datas/";
-        public static string PanjagamPath { get; } = RootPath + "Panjangam/";
+        public static string PanjangamPath { get; } = RootPath + "Panjangam/";
         public static string GroupXMLPath { get; } = DataPath + "Groups.xml";
         public static string PlayListXMLPath { get; } = DataPath + "PlayList.xml";
         private static string LOG_PATH { get; } = "Log.txt";

@@ -223,7 +223,7 @@ namespace EltaRo {
                         }
                     }
 
-                    updateDrivers();
+                    updateDrives();
                     OnPropertyChanged("IsExpired");
                 });
                 return;
@@ -231,7 +231,7 @@ namespace EltaRo {
 
             outputDevice = new WaveOutEvent();
             outputDevice.PlaybackStopped += OutputDevice_PlaybackStopped;
-            updateDrivers();
+            updateDrives();
         }
 
         //Callback when music stoped
@@ -273,7 +273,7 @@ namespace EltaRo {
                 switch ((int)wparam) {
                     case DbtDeviceRemoveComplete:
                     case DbtDeviceArrival:
-                        updateDrivers();
+                        updateDrives();
                         break;
                 }
             }
@@ -284,7 +284,7 @@ namespace EltaRo {
             return IntPtr.Zero;
         }
 
-        private void updateDrivers() {
+        private void updateDrives() {
             Drives.Clear();
             foreach (var drive in DriveInfo.GetDrives().Where(x => x.DriveType == DriveType.Removable && x.IsReady)) {
                 Drives.Add(drive);
@@ -463,7 +463,7 @@ namespace EltaRo {
                 return;
             }
             OpenFileDialog openFile = new OpenFileDialog {
-                Filter = "Audio files | " + App.FilesFromats,
+                Filter = "Audio files | " + App.FileFormats,
                 Multiselect = true
             };
             if (openFile.ShowDialog() == true) {
@@ -822,7 +822,7 @@ namespace EltaRo {
             // The file is named after the current year and month as yyMM, the same name
             // UpdatePanjangam downloads. For example, March of a year ending in 24 reads
             // "2403.txt".
-            string filename = App.PanjagamPath + date.ToString("yyMM") + ".txt";
+            string filename = App.PanjangamPath + date.ToString("yyMM") + ".txt";
 
             if (File.Exists(filename)) {
                 string[] lines = File.ReadAllLines(filename);
@@ -866,7 +866,7 @@ namespace EltaRo {
                 }
 
                 var radIndex = 0;
-                var tomday = DateTime.Now;
+                var today = DateTime.Now;
                 var postfix = 1;
 
                 switch (group.Suffix) {
@@ -905,15 +905,15 @@ namespace EltaRo {
                     case 2: // week day
                         // DayOfWeek counts from Sunday as 0, so the group's files run Sunday to
                         // Saturday.
-                        radIndex = (int)tomday.DayOfWeek;
+                        radIndex = (int)today.DayOfWeek;
                         break;
                     case 3: // month
                         // January maps to index 0 and December to 11.
-                        radIndex = tomday.Month - 1;
+                        radIndex = today.Month - 1;
                         break;
                     case 4: // day of month
                         // The 1st of the month maps to index 0, so 31 files cover every day.
-                        radIndex = tomday.Day - 1;
+                        radIndex = today.Day - 1;
                         break;
                     case 5: // toll
                         radIndex = 0;
@@ -1383,7 +1383,7 @@ namespace EltaRo {
 
         #region CONVERT_AND_COPY_TO_DEVICE_CODS
 
-        private bool checkGroupConflicit() {
+        private bool checkGroupConflict() {
             // Maps each non-zero group type to the names using it in this playlist. A name list
             // containing a comma means the type is shared. For example, two type-5 groups give "5
             // has Toll, Toll2" and block the conversion.
@@ -1425,7 +1425,7 @@ namespace EltaRo {
                 MessageBoxEx.Show("Select playlist before converting!", null);
                 return;
             }
-            if (checkGroupConflicit()) {
+            if (checkGroupConflict()) {
                 return;
             }
             // The drive letter is taken from the root name, so "E:\" becomes "E:".
@@ -1440,17 +1440,17 @@ namespace EltaRo {
                         return;
 
 
-                    doConverWork();
+                    doConvertWork();
                 });
             } else {
-                doConverWork();
+                doConvertWork();
             }
         }
         /// <summary>
         /// Runs conversion and then drive copy on a BackgroundWorker while a progress dialog stays
         /// open. Closing the dialog requests cancellation.
         /// </summary>
-        void doConverWork() {
+        void doConvertWork() {
             var background = new BackgroundWorker();
             var convertStatus = new ConvertStatus();
             DialogSession session = null;
@@ -1550,10 +1550,10 @@ namespace EltaRo {
 
                 // The drive is always formatted before anything is copied. When formatting fails,
                 // nothing is copied and the method returns false.
-                bool isFormated = API.FileSystem.FormatDrive(drive, convertStatus);
+                bool isFormatted = API.FileSystem.FormatDrive(drive, convertStatus);
                 convertStatus.Status = LogHistory = "Formating Done";
                 Thread.Sleep(500);
-                if (!isFormated) {
+                if (!isFormatted) {
                     App.Log(convertStatus.Status = LogHistory = "Failed to format, please check drive / antivirous");
                 } else {
                     var target = SelectedDrive.RootDirectory.FullName;
@@ -1702,7 +1702,7 @@ namespace EltaRo {
                 // audio.
                 if (grp != null && grp.Prefix == "A") { //if panjangam then add to file
                     try {
-                        var dir = new DirectoryInfo(App.PanjagamPath);
+                        var dir = new DirectoryInfo(App.PanjangamPath);
                         if (dir.Exists) {
                             API.FileSystem.CopyFolder(dir.FullName, path, true);
                         }
@@ -1823,11 +1823,11 @@ namespace EltaRo {
                 // that date is downloaded as yyMM.txt.
                 var lastMonth = DateTime.ParseExact(Encoding.ASCII.GetString(API.FileSystem.DownloadData(App.PANJANGAM_PATH + "max.txt")), "yyyyMMdd", CultureInfo.InvariantCulture);
                 var currentMonth = DateTime.Today.AddDays(1 - DateTime.Today.Day);
-                Directory.CreateDirectory(App.PanjagamPath);
+                Directory.CreateDirectory(App.PanjangamPath);
                 while (currentMonth <= lastMonth) {
                     var name = currentMonth.ToString("yyMM") + ".txt";
                     App.Log(App.Loading.Status = $"Downloading: {currentMonth:MMMM yyyy}");
-                    API.FileSystem.DownloadFile(App.PANJANGAM_PATH + name, App.PanjagamPath + name);
+                    API.FileSystem.DownloadFile(App.PANJANGAM_PATH + name, App.PanjangamPath + name);
                     // Stepping from the 1st of each month reaches max.txt's month whatever its day.
                     currentMonth = currentMonth.AddMonths(1);
                 }

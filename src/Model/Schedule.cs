@@ -17,7 +17,7 @@ namespace EltaRo.Model
         private bool _monday = true;
         private bool _tuesday = true;
         private bool _wednesday = true;
-        private bool _thurday = true;
+        private bool _thursday = true;
         private bool _friday = true;
         private bool _saturday = true;
         private MaterialDesignThemes.Wpf.PackIconKind _playStopIcon = MaterialDesignThemes.Wpf.PackIconKind.Play;
@@ -37,7 +37,7 @@ namespace EltaRo.Model
             _monday = src._monday;
             _tuesday = src._tuesday;
             _wednesday = src._wednesday;
-            _thurday = src._thurday;
+            _thursday = src._thursday;
             _friday = src._friday;
             _saturday = src._saturday;
             // Time is assigned through the property so the display name is rebuilt from the copied
@@ -154,7 +154,7 @@ namespace EltaRo.Model
         public bool Monday { get => _monday; set { SetProperty(ref _monday, value); updateName(); } }
         public bool Tuesday { get => _tuesday; set { SetProperty(ref _tuesday, value); updateName(); } }
         public bool Wednesday { get => _wednesday; set { SetProperty(ref _wednesday, value); updateName(); } }
-        public bool Thursday { get => _thurday; set { SetProperty(ref _thurday, value); updateName(); } }
+        public bool Thursday { get => _thursday; set { SetProperty(ref _thursday, value); updateName(); } }
         public bool Friday { get => _friday; set { SetProperty(ref _friday, value); updateName(); } }
         public bool Saturday { get => _saturday; set { SetProperty(ref _saturday, value); updateName(); } }
         /// <summary>
@@ -236,7 +236,7 @@ namespace EltaRo.Model
         /// </summary>
         public bool isValid()
         {
-            return (_sunday || _monday || _tuesday || _wednesday || _thurday || _friday || _saturday);
+            return (_sunday || _monday || _tuesday || _wednesday || _thursday || _friday || _saturday);
         }
     }
 }
