@@ -670,8 +670,8 @@ namespace EltaRo {
                         foreach (FileItem file in groupItem.Files) {
                             //Getting last index of / and creating file name
                             //New path + / + file name
-                            var index = file.FilePath.Substring(file.FilePath.LastIndexOf("/"));
-                            file.FilePath = (newPath) + index;
+                            var fileName = file.FilePath.Substring(file.FilePath.LastIndexOf("/"));
+                            file.FilePath = newPath + fileName;
                         }
                         //Changing Older name with new name
                         foreach (PlayList item in PlayLists) {
@@ -865,31 +865,31 @@ namespace EltaRo {
                     continue;
                 }
 
-                var radIndex = 0;
+                var fileIndex = 0;
                 var today = DateTime.Now;
-                var postfix = 1;
+                var repeatCount = 1;
 
                 switch (group.Suffix) {
                     case "X":
                         // Next has an exclusive upper bound, so the pick lies between 0 and
                         // FileCount - 1.
-                        radIndex = new Random().Next(0, group.FileCount);
+                        fileIndex = new Random().Next(0, group.FileCount);
                         break;
                     case "H":
                         // Suffix H repeats one file once per hour on a 12-hour clock, where both
                         // midnight and noon count as 12. For example, a schedule at 15:00 gives 3
                         // and one at 00:00 gives 12.
-                        postfix = (playingSchedule.Time.Hour % 12 == 0) ? 12 : (playingSchedule.Time.Hour % 12);
+                        repeatCount = (playingSchedule.Time.Hour % 12 == 0) ? 12 : (playingSchedule.Time.Hour % 12);
                         break;
-                    case "1": postfix = 1; break;
-                    case "2": postfix = 1; break;
-                    case "3": postfix = 1; break;
-                    case "4": postfix = 1; break;
-                    case "5": postfix = 1; break;
-                    case "6": postfix = 1; break;
-                    case "7": postfix = 1; break;
-                    case "8": postfix = 1; break;
-                    case "9": postfix = 1; break;
+                    case "1": repeatCount = 1; break;
+                    case "2": repeatCount = 1; break;
+                    case "3": repeatCount = 1; break;
+                    case "4": repeatCount = 1; break;
+                    case "5": repeatCount = 1; break;
+                    case "6": repeatCount = 1; break;
+                    case "7": repeatCount = 1; break;
+                    case "8": repeatCount = 1; break;
+                    case "9": repeatCount = 1; break;
                     default: break;
                 }
 
@@ -900,29 +900,29 @@ namespace EltaRo {
                         // The hour is used directly as the index, so a group needs at least 24
                         // files to cover every hour. For example, a 14:00 schedule picks the 15th
                         // file.
-                        radIndex = playingSchedule.Time.Hour;
+                        fileIndex = playingSchedule.Time.Hour;
                         break;
                     case 2: // week day
                         // DayOfWeek counts from Sunday as 0, so the group's files run Sunday to
                         // Saturday.
-                        radIndex = (int)today.DayOfWeek;
+                        fileIndex = (int)today.DayOfWeek;
                         break;
                     case 3: // month
                         // January maps to index 0 and December to 11.
-                        radIndex = today.Month - 1;
+                        fileIndex = today.Month - 1;
                         break;
                     case 4: // day of month
                         // The 1st of the month maps to index 0, so 31 files cover every day.
-                        radIndex = today.Day - 1;
+                        fileIndex = today.Day - 1;
                         break;
                     case 5: // toll
-                        radIndex = 0;
+                        fileIndex = 0;
                         // A toll plays the first file once per hour on the same 12-hour count as
                         // suffix H. For example, a 15:00 schedule queues it three times.
-                        postfix = (playingSchedule.Time.Hour % 12 == 0) ? 12 : (playingSchedule.Time.Hour % 12);
+                        repeatCount = (playingSchedule.Time.Hour % 12 == 0) ? 12 : (playingSchedule.Time.Hour % 12);
                         break;
                     case 6: // bell
-                        radIndex = 0;
+                        fileIndex = 0;
                         break;
                     case 7: // panchangam
                         PlayPanchangam(playList, group);
@@ -932,11 +932,11 @@ namespace EltaRo {
 
                 // When the computed index is past the end of the group, nothing is queued for it.
                 // For example, an hours group with 12 files stays silent from 12:00 onward.
-                if (group.FileCount > radIndex) {
-                    var element = group.Files[radIndex];
-                    // The repeat count is consumed here: postfix 3 adds the same path three times
-                    // in a row.
-                    while (postfix-- > 0)
+                if (group.FileCount > fileIndex) {
+                    var element = group.Files[fileIndex];
+                    // The repeat count is consumed here: a count of 3 adds the same path three
+                    // times in a row.
+                    while (repeatCount-- > 0)
                         playList.Add(element.FilePath);
                 }
             }
@@ -1036,7 +1036,7 @@ namespace EltaRo {
 
         private void resizeWindow() {
             WindowState = WindowState == WindowState.Normal ? WindowState.Maximized : WindowState.Normal;
-            MyMaxButton.Kind = WindowState == WindowState.Maximized ? PackIconKind.WindowRestore : PackIconKind.WindowMaximize;
+            MaximizeIcon.Kind = WindowState == WindowState.Maximized ? PackIconKind.WindowRestore : PackIconKind.WindowMaximize;
         }
         private void WindowResizeClick(object sender, RoutedEventArgs e) => resizeWindow();
 
@@ -1540,8 +1540,8 @@ namespace EltaRo {
                 if (SelectedDrive == null)
                     return false;
 
-                var driver = SelectedDrive.Name[0];
-                var drive = $"{driver}:";
+                var letter = SelectedDrive.Name[0];
+                var drive = $"{letter}:";
 
                 App.Log(convertStatus.Status = LogHistory = "Formating Drive: " + drive);
 
@@ -1706,8 +1706,8 @@ namespace EltaRo {
                         if (dir.Exists) {
                             API.FileSystem.CopyFolder(dir.FullName, path, true);
                         }
-                    } catch (Exception ek) {
-                        App.LogError("Copying Panchangam:", ek.ToString());
+                    } catch (Exception ex) {
+                        App.LogError("Copying Panchangam:", ex.ToString());
                         return false;
                     }
                 }
@@ -1724,8 +1724,8 @@ namespace EltaRo {
                             // can find them by the codes in the month file. Every other file is
                             // named prefix plus position from 1, so the third file of a group with
                             // prefix B becomes "B3.ahm".
-                            var extension = grp.Prefix == "A" ? Path.GetFileNameWithoutExtension(item.Name) : grp.Prefix + i;
-                            extension = path + extension + ".ahm";
+                            var output = grp.Prefix == "A" ? Path.GetFileNameWithoutExtension(item.Name) : grp.Prefix + i;
+                            output = path + output + ".ahm";
 
                             if (background.CancellationPending) {
                                 e.Cancel = true;
@@ -1735,13 +1735,13 @@ namespace EltaRo {
 
                             if (File.Exists(item.FilePath)) {
                                 LogHistory = convertStatus.Status = $"Converting {Path.GetFileName(item.FilePath)}";
-                                WaveFile.WavToRaw(item.FilePath, extension);
+                                WaveFile.WavToRaw(item.FilePath, output);
                             } else {
                                 // A missing source file is only reported and the run continues.
                                 LogHistory = convertStatus.Status = $"Missing {Path.GetFileName(item.FilePath)}";
                             }
-                        } catch (Exception el) {
-                            App.LogError("Error Copying File", item.FilePath + " [MSG]" + el.ToString());
+                        } catch (Exception ex) {
+                            App.LogError("Error Copying File", item.FilePath + " [MSG]" + ex.ToString());
                             return false;
                         }
                         // The counter advances even for a missing file, so later files keep their
@@ -1842,7 +1842,7 @@ namespace EltaRo {
         */
         #region DRAG_N_DROP
 
-        private void Files_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+        private void Files_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             var item = sender as ItemsControl;
             if (GetObjectDataFromPoint(item, e.GetPosition(item)) is FileItem fileItem) {
                 DragDrop.DoDragDrop(item, fileItem, DragDropEffects.Move);
@@ -1853,11 +1853,11 @@ namespace EltaRo {
             var listBox = sender as ItemsControl;
             // Files and the group are moved by the same indices, so the saved order matches the
             // list on screen.
-            if (e.Data.GetData(typeof(FileItem)) is FileItem modelB) {
-                if (GetObjectDataFromPoint(listBox, e.GetPosition(listBox)) is FileItem modelA) {
+            if (e.Data.GetData(typeof(FileItem)) is FileItem dragged) {
+                if (GetObjectDataFromPoint(listBox, e.GetPosition(listBox)) is FileItem target) {
                     //since this files only can sort the playlist and playlist is xml we need to re assign index
-                    var oldIndex = Files.IndexOf(modelB);
-                    var newIndex = Files.IndexOf(modelA);
+                    var oldIndex = Files.IndexOf(dragged);
+                    var newIndex = Files.IndexOf(target);
 
                     if (newIndex < Files.Count) {
                         Files.Move(oldIndex, newIndex);
@@ -1942,11 +1942,11 @@ namespace EltaRo {
             } else {
                 //if its within group then reassign sequnece
                 var listBox = sender as ItemsControl;
-                if (e.Data.GetData(typeof(GroupItem)) is GroupItem modelB) {
-                    if (GetObjectDataFromPoint(listBox, e.GetPosition(listBox)) is GroupItem modelA) {
+                if (e.Data.GetData(typeof(GroupItem)) is GroupItem dragged) {
+                    if (GetObjectDataFromPoint(listBox, e.GetPosition(listBox)) is GroupItem target) {
                         //since this groups only can sort the playlist and playlist is xml we need to re assign index
-                        var oldIndex = Sequence.IndexOf(modelB);
-                        var newIndex = Sequence.IndexOf(modelA);
+                        var oldIndex = Sequence.IndexOf(dragged);
+                        var newIndex = Sequence.IndexOf(target);
 
                         if (newIndex < Sequence.Count) {
                             Sequence.Move(oldIndex, newIndex);
