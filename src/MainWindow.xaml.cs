@@ -72,7 +72,7 @@ namespace EltaRo {
             get {
                 // The search view is a new filtered collection on each read, so changes must go to
                 // GroupItem.Groups.
-                if (!(bool)ShowSearch)
+                if (!ShowSearch)
                     return GroupItem.Groups;
 
                 var search = _showSearch.Tag.ToString().ToLower();
@@ -481,7 +481,7 @@ namespace EltaRo {
 
         private void AudioDeleteClick(object sender, RoutedEventArgs e) {
             Button button = sender as Button;
-            FileItem item = (button).DataContext as FileItem;
+            FileItem item = button.DataContext as FileItem;
 
             MessageBoxEx.Show("Are you sure? Do you want to delete?", (object sndr, DialogClosingEventArgs eventArgs) => {
                 if (!Equals(eventArgs.Parameter, true))
@@ -570,7 +570,7 @@ namespace EltaRo {
                     // Files is refilled only in the completion step. The job only collects the
                     // items.
                     Files.Clear();
-                    items.ToList().ForEach(Files.Add);
+                    items.ForEach(Files.Add);
                 });
 
             }
@@ -646,7 +646,7 @@ namespace EltaRo {
         //Update Grou name or Prefix
         private void GroupEditClicked(object sender, RoutedEventArgs e) {
             var button = sender as Button;
-            var groupItem = (button).DataContext as GroupItem;
+            var groupItem = button.DataContext as GroupItem;
             // The dialog edits the group in place, so the old name and folder must be captured
             // first.
             var oldName = groupItem.Name;
@@ -699,7 +699,7 @@ namespace EltaRo {
         //Delete Group
         private void GroupDeleteClicked(object sender, RoutedEventArgs e) {
             Button button = sender as Button;
-            GroupItem groupItem = (button).DataContext as GroupItem;
+            GroupItem groupItem = button.DataContext as GroupItem;
 
             //can't delete default group
             if (groupItem.Name.Trim() == "")
@@ -754,7 +754,7 @@ namespace EltaRo {
         }
         private void GroupSelected(object sender, RoutedEventArgs e) {
             Button button = sender as Button;
-            this.activeGroup = (button).DataContext as GroupItem;
+            this.activeGroup = button.DataContext as GroupItem;
         }
         #endregion
         #endregion
@@ -831,7 +831,7 @@ namespace EltaRo {
                     // Each line is cut into two-character fields. The first is the zero-padded
                     // day, and fields 1 to 6 are clip numbers, so a matching line must yield at
                     // least seven fields.
-                    var match = Utility.SplitInParts(line, 2).Cast<string>().ToArray();
+                    var match = Utility.SplitInParts(line, 2).ToArray();
                     if (date.ToString("dd").Equals(match[0])) {
                         // int.Parse drops leading zeros, so the field "07" looks up "AY7".
                         addPath(playList, basePath + "AY" + (int.Parse(match[1])));

@@ -27,8 +27,7 @@ namespace EltaRo.Security
 
         static SymmetricAlgorithm getAlgorithm()
         {
-            var cp = new DESCryptoServiceProvider() { Key = key, IV = iv };
-            return cp;
+            return new DESCryptoServiceProvider() { Key = key, IV = iv };
         }
         public static System.IO.Stream CreateEncryptStream(string path)
         {

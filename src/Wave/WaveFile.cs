@@ -181,12 +181,10 @@ namespace EltaRo.Wave
                             {
                                 for (int i = 0; i < read; i+= 2)
                                 {
-                                    Int16 sample;
-                                    sample = BitConverter.ToInt16(buffer, i);
+                                    Int16 sample = BitConverter.ToInt16(buffer, i);
                                     sample >>= 8;
                                     sample += 128;
-                                    byte b = (byte)sample;
-                                    data[i / 2] = b;
+                                    data[i / 2] = (byte)sample;
                                 }
                                 outputStream.Write(data, 0, read / 2);
                             }

@@ -60,7 +60,7 @@ namespace ZenleTia.Tests
             await server.WaitAsync(TimeSpan.FromSeconds(5));
 
             // PlayPanchangam reads the day, then the AY, AM, AD, AW, AT and AS clip numbers.
-            var fields = Utility.SplitInParts(File.ReadAllLines(month)[1], 2).Cast<string>().ToArray();
+            var fields = Utility.SplitInParts(File.ReadAllLines(month)[1], 2).ToArray();
             Assert.Equal(new[] { "13", "07", "12", "03", "05", "04", "06", "01" }, fields);
             Assert.Equal(new[] { "13", "0" }, Utility.SplitInParts("130", 2));
         }
