@@ -175,18 +175,18 @@ namespace EltaRo.Wave
                         using (var reader = new WaveFileReader(stream))
                         {
                             byte[] buffer = new byte[2048];
-                            byte[] data = new byte[buffer.Length / 2];
+                            byte[] data = new byte[buffer.Length / BYTES_PER_SAMPLE];
                             int read;
                             while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
                             {
-                                for (int i = 0; i < read; i+= 2)
+                                for (int i = 0; i < read; i += BYTES_PER_SAMPLE)
                                 {
                                     Int16 sample = BitConverter.ToInt16(buffer, i);
                                     sample >>= 8;
                                     sample += 128;
-                                    data[i / 2] = (byte)sample;
+                                    data[i / BYTES_PER_SAMPLE] = (byte)sample;
                                 }
-                                outputStream.Write(data, 0, read / 2);
+                                outputStream.Write(data, 0, read / BYTES_PER_SAMPLE);
                             }
                         }
                     }
