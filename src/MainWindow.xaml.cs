@@ -1092,10 +1092,6 @@ namespace EltaRo {
             // reference.
             Sequence?.Remove(grp);
             activeSchedule.RemoveGroup(grp.Name);
-            if (Sequence?.Count == 0) {
-                updatePlaylist();
-                return;
-            }
             updatePlaylist();
         }
 
