@@ -1,4 +1,0 @@
-namespace EltaRo.Properties {
-    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
-    }
-}
